@@ -15,7 +15,7 @@ namespace Off_Helper_Core
                 case NativeMethods.RestartOptions.Hibernate:
                     SuspendSystem(true, force);
                     break;
-                case NativeMethods.RestartOptions.MonitorOff:
+                case NativeMethods.RestartOptions.Suspend:
                     SuspendSystem(false, force);
                     break;
                 default:
