@@ -42,7 +42,7 @@ namespace Off_Helper_Tests
         }
 
         [Fact]
-        public void ProblemReportPostsItsFieldsWithTheNewestLog()
+        public async Task ProblemReportPostsItsFieldsWithTheNewestLog()
         {
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:8767/");
@@ -60,7 +60,7 @@ namespace Off_Helper_Tests
             Assert.Equal("ok", report.PostRequest("http://127.0.0.1:8767/report").GetResponse());
             listener.Close();
 
-            var fields = HttpUtility.ParseQueryString(received.Result);
+            var fields = HttpUtility.ParseQueryString(await received);
             Assert.Equal(new[] { "me@example.org", "me@example.org" }, fields.GetValues("email"));
             Assert.Equal("It hangs", fields["message"]);
             Assert.Equal(new String('z', 63000), fields["attach[log]"]);

@@ -29,6 +29,8 @@ namespace HttpServer
         private readonly AuthenticationHandler _authenticate;
         private readonly AuthenticationRequiredHandler _authenticationRequired;
         private readonly Func<IHttpRequest, string> _process;
+        private int _answering;
+        private bool _stopped;
 
         /// <param name="process">Gives the XML answer to a request.</param>
         public Server(AuthenticationHandler authenticate, AuthenticationRequiredHandler authenticationRequired,
@@ -46,9 +48,17 @@ namespace HttpServer
             new Thread(Listen) { IsBackground = true }.Start();
         }
 
+        /// <summary>
+        /// Stops listening; requests being answered, even the one that calls this, are answered first.
+        /// </summary>
         public void Stop()
         {
-            _listener.Close();
+            lock (_listener)
+            {
+                _stopped = true;
+                if (_answering == 0)
+                    _listener.Close();
+            }
         }
 
         private void Listen()
@@ -64,6 +74,8 @@ namespace HttpServer
                 {
                     return; // stopped
                 }
+                lock (_listener)
+                    _answering++;
                 ThreadPool.QueueUserWorkItem(state => Answer(context));
             }
         }
@@ -79,16 +91,21 @@ namespace HttpServer
                     response.StatusCode = 401;
                     response.AddHeader("WWW-Authenticate", "Basic realm=\"" + Realm + "\"");
                     response.Close();
-                    return;
                 }
-                byte[] body = Encoding.UTF8.GetBytes(_process(request));
-                response.ContentType = "text/xml; charset=utf-8";
-                response.Close(body, false);
+                else
+                {
+                    byte[] body = Encoding.UTF8.GetBytes(_process(request));
+                    response.ContentType = "text/xml; charset=utf-8";
+                    response.Close(body, false);
+                }
             }
             catch (Exception)
             {
                 response.Abort();
             }
+            lock (_listener)
+                if (--_answering == 0 && _stopped)
+                    _listener.Close();
         }
 
         private bool Authenticated(string header)
