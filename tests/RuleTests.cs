@@ -17,7 +17,7 @@ namespace Off_Helper_Tests
         public void ParserReadsTheProgressWindowsArguments()
         {
             var parser = StartupArgumentsParser.Instance;
-            parser.ParseArguments(new[] { "progress", "inittime=639000000000000000", "delay=25", "command=sleep" });
+            parser.ParseArguments(new[] { "progress", "command=sleep", "inittime=639000000000000000", "delay=25" });
             Assert.Equal(StartupAction.Progress, parser.StartupAction);
             Assert.Equal(CommandVerb.Sleep, parser.ProgressCommand.Verb);
             Assert.Equal(25, parser.Delay);

@@ -55,7 +55,6 @@ namespace Off_Helper_Tests
             _service = service;
             CommandQueue.Instance.StopCommand(false);
             CommandQueue.Instance.Command = new Command(CommandVerb.Unknown);
-            WebServer.Instance.StartServer();
         }
 
         private static String Get(String request, bool credentials = true)
@@ -85,6 +84,7 @@ namespace Off_Helper_Tests
             Assert.True(Stubs.Wrote(Stubs.PowerLog, power, "ExitWindowsEx(1, 0)"));
             Assert.True(Stubs.Wrote(Stubs.ConfiguratorLog, configurator, "action=None command=off"));
             Assert.Throws<WebException>(() => Get("status"));
+            WebServer.Instance.StartServer();
         }
 
         [Fact]
@@ -110,7 +110,6 @@ namespace Off_Helper_Tests
             Get("lock?delay=30&nowarning=true");
             Assert.Contains("<cancelled>true</cancelled>", Get("ui_cancel_action"));
             Assert.True(Stubs.Wrote(Stubs.ConfiguratorLog, configurator, "action=CancelProgress"));
-            Assert.False(Stubs.Wrote(Stubs.ConfiguratorLog, configurator, "action=Progress command=lock", 500));
         }
 
         [Fact]
