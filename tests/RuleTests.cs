@@ -61,7 +61,7 @@ namespace Off_Helper_Tests
             listener.Close();
 
             var fields = HttpUtility.ParseQueryString(await received);
-            Assert.Equal(new[] { "me@example.org", "me@example.org" }, fields.GetValues("email"));
+            Assert.Equal(new[] { "me@example.org" }, fields.GetValues("email"));
             Assert.Equal("It hangs", fields["message"]);
             Assert.Equal(new String('z', 63000), fields["attach[log]"]);
         }

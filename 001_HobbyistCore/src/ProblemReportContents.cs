@@ -50,7 +50,6 @@ namespace Hobbyist_Core
             request.Add("version", _version);
             request.Add("platform", _platform);
             request.Add("attach[log]", _log);
-            request.Add("email", _email);
 
             return request;
         }

@@ -163,11 +163,13 @@ namespace Off_Helper_Core
 
         private void TimerElapsed(object sender, ElapsedEventArgs e)
         {
+            // A timer that a cancel or a newer command has already stopped or replaced does nothing.
+            ((Timer) sender).Stop();
+            if (System.Threading.Interlocked.CompareExchange(ref _timer, null, (Timer) sender) != sender)
+                return;
             // After each fired command the delay goes back to the default 10 s, so a longer delay
             // must be set again before the next command.
             Delay = 10;
-            _timer.Stop();
-            _timer = null;
             ExecuteCurrentCommand();
         }
 
@@ -228,10 +230,10 @@ namespace Off_Helper_Core
             CommandStarted = DateTime.Now;
             if (isCancel)
                 CommandCancelled = true;
-            if (_timer != null)
+            Timer timer = System.Threading.Interlocked.Exchange(ref _timer, null);
+            if (timer != null)
             {
-                _timer.Stop();
-                _timer = null;
+                timer.Stop();
             }
             if (_progressTimer != null)
             {

@@ -112,7 +112,7 @@ namespace Off_Helper_Core
                 }
             }
 
-            if (StartupAction == StartupAction.None)
+            if (StartupAction == StartupAction.Progress)
                 if ((ProgressCommand.Verb == CommandVerb.Unknown) ||
                     (ProgressCommand.CommandGroup != CommandGroup.OffComand))
                     StartupAction = StartupAction.None;

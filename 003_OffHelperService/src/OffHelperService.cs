@@ -66,6 +66,7 @@ namespace Off_Helper_Service
             catch (Exception ex)
             {
                 LogHelper.LogMessage("Firewall exception occured: " + ex.Message + " " + ex.StackTrace);
+                throw;
             }
         }
         #endregion
@@ -102,8 +103,9 @@ namespace Off_Helper_Service
                     LogHelper.LogMessage("Stopping Off-Helper Service from power event");
                     WebServer.Instance.StopServer();
                     break;
-                // Resume, including after a critical suspend, restarts the server through the
-                // deferred start.
+                // Resume, including after a critical suspend, and a vetoed suspend query restart
+                // the server through the deferred start.
+                case PowerBroadcastStatus.QuerySuspendFailed:
                 case PowerBroadcastStatus.ResumeCritical:
                 case PowerBroadcastStatus.ResumeSuspend:
                     LogHelper.LogMessage("Starting Off-Helper Service from power event");
