@@ -28,7 +28,7 @@ namespace Off_Helper_Core
         {
             EnableToken("SeShutdownPrivilege");
             LogHelper.LogMessage("Token enabled");
-            if (how == 9) // Lock
+            if (how == (uint) NativeMethods.RestartOptions.LockWorkstation)
             {
                 NativeMethods.LockWorkStation();
                 return;
@@ -55,7 +55,7 @@ namespace Off_Helper_Core
                 return; // pointless
             }
             IntPtr tokenHandle = IntPtr.Zero;
-            NativeMethods.LUID debugValue = new NativeMethods.LUID();
+            NativeMethods.LUID privilegeLuid = new NativeMethods.LUID();
 
             // Open process token
             Int32 result = NativeMethods.OpenProcessToken(Process.GetCurrentProcess().Handle,
@@ -67,8 +67,7 @@ namespace Off_Helper_Core
             }
 
             // Get privilege uid
-            Int32 result2 = NativeMethods.LookupPrivilegeValue("", privilege, ref debugValue);
-            if (result2 == 0)
+            if (NativeMethods.LookupPrivilegeValue("", privilege, ref privilegeLuid) == 0)
             {
                 LogHelper.LogMessage("LookupPrivilegeValue failed");
                 return;
@@ -77,7 +76,7 @@ namespace Off_Helper_Core
             NativeMethods.TOKEN_PRIVILEGES tkp = new NativeMethods.TOKEN_PRIVILEGES();
             tkp.PrivilegeCount = 1;
             tkp.Privileges.Attributes = 2; // SE_PRIVILEGE_ENABLED
-            tkp.Privileges.pLuid = debugValue;
+            tkp.Privileges.pLuid = privilegeLuid;
             
             // Apply privilege
             Boolean bEnabled = NativeMethods.AdjustTokenPrivileges(tokenHandle,
