@@ -220,7 +220,7 @@ namespace Off_Helper_Core
 
 
         /// <summary>
-        /// Removes the command from the quere
+        /// Removes the command from the queue
         /// </summary>
         public void StopCommand(bool isCancel)
         {

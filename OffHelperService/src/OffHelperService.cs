@@ -1,6 +1,7 @@
 using System;
 using System.ServiceProcess;
 using Off_Helper_Core;
+using Off_Helper_Core.SettingsService;
 using System.ComponentModel;
 using Hobbyist_Core;
 
@@ -48,7 +49,7 @@ namespace Off_Helper_Service
                 {
                     Firewall.AllowBonjour();
                     Firewall.Allow(PathHelper.ServicePath, "Off-Helper Service");
-                    Firewall.Allow(Off_Helper_Core.SettingsService.ApplicationSettings.GetMDNSResponderPath(), "Off-Helper Bonjour Service");
+                    Firewall.Allow(ApplicationSettings.GetMDNSResponderPath(), "Off-Helper Bonjour Service");
                 }
                 catch (Exception ex)
                 {
@@ -58,7 +59,7 @@ namespace Off_Helper_Service
                 LogHelper.LogMessage("Firewall maintenance complete");
 
                 // Set again on every start.
-                Off_Helper_Core.SettingsService.ApplicationSettings.Instance.StartAutomatically = true;
+                ApplicationSettings.Instance.StartAutomatically = true;
 
                 WebServer.Instance.StartServer();
                 base.OnStart(new string[] { });

@@ -28,7 +28,7 @@ namespace Off_Helper_Core.Security
                 if (CommandService.IsTestCommand(request.Uri.Query))
                     return false;
 
-                if (Off_Helper_Core.SettingsService.ApplicationSettings.Instance.PasswordEmpty)
+                if (ApplicationSettings.Instance.PasswordEmpty)
                     return false;
 
                 if (!CommandService.IsSecureCommand(request.Uri.AbsolutePath))
