@@ -138,6 +138,16 @@ namespace Off_Helper_Tests
         }
 
         [Fact]
+        public void ConfiguratorsStartedTogetherEachKeepTheirLogLine()
+        {
+            long from = Stubs.End(Stubs.ConfiguratorLog);
+            for (var i = 0; i < 6; i++)
+                CommandQueue.Instance.ShowMessage("together " + i);
+            for (var i = 0; i < 6; i++)
+                Assert.True(Stubs.Wrote(Stubs.ConfiguratorLog, from, "message=together " + i));
+        }
+
+        [Fact]
         public void SleepReachesSetSuspendState()
         {
             long power = Stubs.End(Stubs.PowerLog);
